@@ -65,8 +65,7 @@ class Handler(socketserver.BaseRequestHandler):
                 out = b''
                 with sqlite3.connect(sys.argv[2]) as database:
                     for number, statement in enumerate(statements):
-                        cursor = database.execute(statement)
-                        data, count = result(cursor) if cursor.description else (b'', cursor.rowcount)
+                        data, count = result(database.execute(statement))
                         out += data + done(0x10 | (number < len(statements) - 1), count)
                 self.send(out or done(0, 0))
 
