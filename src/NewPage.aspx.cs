@@ -98,14 +98,20 @@ namespace TEstCascade
             DataSet ds = new DataSet();
 
             objConnection.Open();
-            SqlCommand objSQLCommand = new SqlCommand();
-            objSQLCommand.Connection = objConnection;
-            objSQLCommand.CommandText = "SELECT CUSTOMERID,CUSTOMERNAME,CUSTOMERADDRESS,CUSTOMERNUMBER FROM CUSTOMERINFO;SELECT CUSTOMERID,CUSTOMERPANID,CUSTOMERAADHARNO,CUSTOMERBALANCE FROM CUSTOMERDETAIL";
-            objSQLCommand.CommandType = CommandType.Text;
-            SqlDataAdapter sqlAdapter = new SqlDataAdapter(objSQLCommand);
-            // Fill puts each result set in its own table, in query order.
-            sqlAdapter.Fill(ds);
-            objConnection.Close();
+            try
+            {
+                SqlCommand objSQLCommand = new SqlCommand();
+                objSQLCommand.Connection = objConnection;
+                objSQLCommand.CommandText = "SELECT CUSTOMERID,CUSTOMERNAME,CUSTOMERADDRESS,CUSTOMERNUMBER FROM CUSTOMERINFO;SELECT CUSTOMERID,CUSTOMERPANID,CUSTOMERAADHARNO,CUSTOMERBALANCE FROM CUSTOMERDETAIL";
+                objSQLCommand.CommandType = CommandType.Text;
+                SqlDataAdapter sqlAdapter = new SqlDataAdapter(objSQLCommand);
+                // Fill puts each result set in its own table, in query order.
+                sqlAdapter.Fill(ds);
+            }
+            finally
+            {
+                objConnection.Close();
+            }
             return ds;
         }
     }
