@@ -24,8 +24,7 @@ namespace TEstCascade
           // the child grid visibility.
           if(!IsPostBack)
             {
-              DataSet ds = new DataSet();
-              ds = GetData();
+              DataSet ds = GetData();
               ds.Tables[0].TableName = "Parent";
               ds.Tables[1].TableName = "Child";
               // Tables are matched by position: the first SELECT in GetData must return customers
@@ -60,8 +59,7 @@ namespace TEstCascade
                 // Convert.ToInt16 caps the index at 32767, which limits how many rows the grid can
                 // show.
                 int RowIndex = Convert.ToInt16(e.CommandArgument.ToString());
-                ImageButton button = new ImageButton();
-                button =  (ImageButton)gvParent.Rows[RowIndex].FindControl("btnImage");
+                ImageButton button = (ImageButton)gvParent.Rows[RowIndex].FindControl("btnImage");
 
                 // The icon file name doubles as the expanded/collapsed state, so this literal must
                 // match the one set below exactly, apart from case.
@@ -84,8 +82,7 @@ namespace TEstCascade
         {
             if (e.Row.RowType == DataControlRowType.DataRow)
             {
-                ImageButton button = new ImageButton();
-                button = (ImageButton)e.Row.Cells[0].FindControl("btnImage");
+                ImageButton button = (ImageButton)e.Row.Cells[0].FindControl("btnImage");
                 // The row index becomes the command argument that gvParent_RowCommand uses to find
                 // this row again.
                 button.CommandArgument = e.Row.RowIndex.ToString();
